@@ -1,7 +1,7 @@
 using AutoMapper;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
-using Microsoft.Data.SqlClient;
+using SqlParameter = Npgsql.NpgsqlParameter;
 using Microsoft.EntityFrameworkCore;
 using System.Security.Cryptography;
 using VeldaLix.DbContexts;

@@ -9,7 +9,6 @@ using Microsoft.Extensions.Configuration;
 using Serilog;
 using VeldaLix.DbContexts;
 using VeldaLix.Models;
-using VeldaLix.Services;
 using VeldaLix.ViewModels;
 using VeldaLix.ViewModels.RequestModels;
 using VeldaLix.ViewModels.ResponseModels;

@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Run as root: installs and starts PostgreSQL, creates the site's role and database, applies the schema.
+set -euo pipefail
+cd "$(dirname "$0")"
+command -v pg_ctlcluster >/dev/null || { apt-get update && apt-get install -y postgresql; }
+service postgresql start
+as_postgres() { runuser -u postgres -- psql -qtAc "$1"; }
+[ "$(as_postgres "SELECT 1 FROM pg_roles WHERE rolname = 'veldalix'")" = 1 ] ||
+  as_postgres "CREATE ROLE veldalix LOGIN PASSWORD 'veldalix'"
+[ "$(as_postgres "SELECT 1 FROM pg_database WHERE datname = 'veldalix'")" = 1 ] ||
+  as_postgres "CREATE DATABASE veldalix OWNER veldalix"
+PGPASSWORD=veldalix PGOPTIONS="-c client_min_messages=warning" psql -h localhost -U veldalix -d veldalix -q -v ON_ERROR_STOP=1 -f schema.sql

@@ -1,0 +1,6 @@
+namespace VeldaLix.ViewModels;
+
+public class ProductDetailViewModel
+{
+    public string? CategoryName { get; set; }
+}
