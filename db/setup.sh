@@ -2,7 +2,7 @@
 # Run as root: installs and starts PostgreSQL, creates the site's role and database, applies the schema.
 set -euo pipefail
 cd "$(dirname "$0")"
-command -v pg_ctlcluster >/dev/null || { apt-get update && apt-get install -y postgresql; }
+ls /usr/lib/postgresql/*/bin/postgres >/dev/null 2>&1 || { apt-get update && apt-get install -y postgresql; }
 service postgresql start
 as_postgres() { runuser -u postgres -- psql -qtAc "$1"; }
 [ "$(as_postgres "SELECT 1 FROM pg_roles WHERE rolname = 'veldalix'")" = 1 ] ||
