@@ -1,9 +1,11 @@
 #!/usr/bin/env bash
-# Run as root: installs and starts PostgreSQL, creates the site's role and database, applies the schema.
+# Run as root: installs PostgreSQL and starts it unless a server already answers, creates the site's role and database, applies the schema.
 set -euo pipefail
 cd "$(dirname "$0")"
 ls /usr/lib/postgresql/*/bin/postgres >/dev/null 2>&1 || { apt-get update && apt-get install -y postgresql; }
-service postgresql start
+ready=0; pg_isready -q || ready=$?
+[ "$ready" != 2 ] || service postgresql start || true
+for i in $(seq 30); do pg_isready -q && break; sleep 1; done
 as_postgres() { runuser -u postgres -- psql -qtAc "$1"; }
 [ "$(as_postgres "SELECT 1 FROM pg_roles WHERE rolname = 'veldalix'")" = 1 ] ||
   as_postgres "CREATE ROLE veldalix LOGIN PASSWORD 'veldalix'"
