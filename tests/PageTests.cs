@@ -74,7 +74,7 @@ public class PageTests(WebApplicationFactory<Program> factory) : SiteTests(facto
         var newer = await Save(new ContactDetail { Message = "Newer " + Guid.NewGuid(), CreatedAt = DateTime.Now });
         var older = await Save(new ContactDetail { Message = "Older " + Guid.NewGuid(), CreatedAt = DateTime.Now.AddMinutes(-1) });
         var html = await Client.GetStringAsync("/Admin/Inquiries");
-        Assert.InRange(html.IndexOf(newer.Message), 0, html.IndexOf(older.Message));
+        Assert.InRange(html.IndexOf(newer.Message!), 0, html.IndexOf(older.Message!));
     }
 
     [Fact]

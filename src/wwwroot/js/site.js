@@ -8,7 +8,7 @@ async function details(id, button) {
 // Posts a form and shows the message that comes back; returns the answer.
 async function send(form, url) {
     const answer = await (await fetch(url, { method: 'POST', body: new FormData(form) })).json();
-    form.querySelector('output').textContent = answer.message ?? answer.title;
+    form.querySelector('output').textContent = answer.message;
     return answer;
 }
 
