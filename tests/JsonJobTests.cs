@@ -46,26 +46,39 @@ public class JsonJobTests(WebApplicationFactory<Program> factory) : SiteTests(fa
         return form;
     }
 
-    [Fact]
-    public async Task SaveProductDetailsStoresProductAndImage()
+    private async Task<HttpResponseMessage> SaveProduct(long categoryId, string name, string imageName, byte[] image)
     {
-        var categoryId = (await AddProduct()).CategoryId;
-        var name = "Saved " + Guid.NewGuid();
         var form = ProductForm(("ProductCategory", categoryId.ToString()), ("ProductName", name));
-        form.Add(new ByteArrayContent([1, 2, 3]), "image", name + ".png");
-        var body = await Json(await Client.PostAsync("/Admin/SaveProductDetails", form));
-
-        Assert.Equal(201, body.GetProperty("statusCode").GetInt32());
-        var saved = await WithDb(db => db.Products.SingleAsync(p => p.ProductName == name));
-        Assert.Equal((categoryId, 15L, "USD", "100", "g", name + ".png", true),
-            (saved.CategoryId, saved.ProductPrice, saved.Currency, saved.Size, saved.SizeUnit, saved.ProductImage, saved.IsActive));
-        var image = Path.Combine(Factory.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath, "UploadedProductImages", name + ".png");
-        Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(image));
-        File.Delete(image);
+        form.Add(new ByteArrayContent(image), "image", imageName);
+        return await Client.PostAsync("/Admin/SaveProductDetails", form);
     }
 
     [Fact]
-    public async Task UpdateProductChangesFieldsKeepsImageElseNotFound()
+    public async Task SaveProductDetailsStoresProductAndImageElseRefusesNonImage()
+    {
+        var categoryId = (await AddProduct()).CategoryId;
+        var name = "Saved " + Guid.NewGuid();
+        var body = await Json(await SaveProduct(categoryId, name, "photo.png", [1, 2, 3]));
+        await SaveProduct(categoryId, name + " other", "photo.png", [4, 5, 6]);
+
+        Assert.Equal(201, body.GetProperty("statusCode").GetInt32());
+        var saved = await WithDb(db => db.Products.SingleAsync(p => p.ProductName == name));
+        Assert.Equal((categoryId, 15L, "USD", "100", "g", true),
+            (saved.CategoryId, saved.ProductPrice, saved.Currency, saved.Size, saved.SizeUnit, saved.IsActive));
+        var folder = Path.Combine(Factory.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath, "UploadedProductImages");
+        Assert.Equal([1, 2, 3], await File.ReadAllBytesAsync(Path.Combine(folder, saved.ProductImage!)));
+        var other = await WithDb(db => db.Products.SingleAsync(p => p.ProductName == name + " other"));
+        Assert.Equal([4, 5, 6], await File.ReadAllBytesAsync(Path.Combine(folder, other.ProductImage!)));
+        File.Delete(Path.Combine(folder, saved.ProductImage!));
+        File.Delete(Path.Combine(folder, other.ProductImage!));
+
+        var refused = await SaveProduct(categoryId, name + " notes", "notes.txt", [1]);
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.False(await WithDb(db => db.Products.AnyAsync(p => p.ProductName == name + " notes")));
+    }
+
+    [Fact]
+    public async Task UpdateProductChangesFieldsKeepsImageElseRefusesNonImageOrNotFound()
     {
         var product = await AddProduct();
         var form = ProductForm(("ProductId", product.ProductId.ToString()), ("ProductName", "Renamed"), ("ImageName", "product.png"));
@@ -76,6 +89,11 @@ public class JsonJobTests(WebApplicationFactory<Program> factory) : SiteTests(fa
         Assert.Equal(("Renamed", 15L, "USD", "100", "g", "product.png"),
             (saved.ProductName, saved.ProductPrice, saved.Currency, saved.Size, saved.SizeUnit, saved.ProductImage));
         Assert.NotNull(saved.ModifiedAt);
+
+        form = ProductForm(("ProductId", product.ProductId.ToString()), ("ProductName", "Not saved"));
+        form.Add(new ByteArrayContent([1]), "image", "notes.txt");
+        Assert.Equal(HttpStatusCode.BadRequest, (await Client.PostAsync("/Admin/UpdateProduct", form)).StatusCode);
+        Assert.Equal("Renamed", (await WithDb(db => db.Products.SingleAsync(p => p.ProductId == product.ProductId))).ProductName);
 
         var missing = await Client.PostAsync("/Admin/UpdateProduct", ProductForm(("ProductId", "0"), ("ProductName", "None")));
         Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);

@@ -21,6 +21,8 @@ namespace VeldaLix.Controllers
 
         private readonly IMapper _mapper;
 
+        private static readonly string[] _imageExtensions = { ".jpg", ".jpeg", ".png", ".gif", ".webp", ".bmp", ".avif" };
+
         public AdminController(ILogger<AdminController> logger, DalretorDbContext db,
              IWebHostEnvironment webHostEnvironment, IMapper mapper)
         {
@@ -141,7 +143,14 @@ namespace VeldaLix.Controllers
                 if (Request.Form.Files.Count > 0)
                 {
                     var file = Request.Form.Files[0];
-                    fileName = Path.GetFileName(file.FileName);
+                    var extension = Path.GetExtension(file.FileName).ToLowerInvariant();
+                    if (!_imageExtensions.Contains(extension))
+                    {
+                        response.Status = false;
+                        response.Message = "Only image files can be uploaded";
+                        return BadRequest(response);
+                    }
+                    fileName = Guid.NewGuid().ToString("N") + extension;
 
                     string uploadsFolder = Path.Combine(_webHostEnvironment.WebRootPath, "UploadedProductImages");
 
@@ -200,7 +209,14 @@ namespace VeldaLix.Controllers
                 if (Request.Form.Files.Count > 0)
                 {
                     var file = Request.Form.Files[0];
-                    fileName = Path.GetFileName(file.FileName);
+                    var extension = Path.GetExtension(file.FileName).ToLowerInvariant();
+                    if (!_imageExtensions.Contains(extension))
+                    {
+                        response.Status = false;
+                        response.Message = "Only image files can be uploaded";
+                        return BadRequest(response);
+                    }
+                    fileName = Guid.NewGuid().ToString("N") + extension;
 
                     string uploadsFolder = Path.Combine(_webHostEnvironment.WebRootPath, "UploadedProductImages");
                     if (!Directory.Exists(uploadsFolder))
