@@ -454,13 +454,13 @@ namespace VeldaLix.Controllers
             var alphabet = "abcdefghijkmnopqrstuvwxyz";
             var numberList = "0123456789";
             var specialChar = "@#$%&?";
-            var password = new char[length];
-            password[0] = alphabetCap[RandomNumberGenerator.GetInt32(alphabetCap.Length)];
+            var code = new char[length];
+            code[0] = alphabetCap[RandomNumberGenerator.GetInt32(alphabetCap.Length)];
             for (var i = 1; i < 5; i++)
-                password[i] = alphabet[RandomNumberGenerator.GetInt32(alphabet.Length)];
-            password[5] = specialChar[RandomNumberGenerator.GetInt32(specialChar.Length)];
-            password[6] = numberList[RandomNumberGenerator.GetInt32(numberList.Length)];
-            return new string(password);
+                code[i] = alphabet[RandomNumberGenerator.GetInt32(alphabet.Length)];
+            code[5] = specialChar[RandomNumberGenerator.GetInt32(specialChar.Length)];
+            code[6] = numberList[RandomNumberGenerator.GetInt32(numberList.Length)];
+            return new string(code);
         }
     }
 }
