@@ -321,11 +321,11 @@ namespace VeldaLix.Controllers
                 dataFilter.SortColumn = tableLoad.SortColumn;
                 dataFilter.SortColumnDirection = tableLoad.SortColumnDirection;
 
-                var userRecords = await GetRandomProductsCodes(dataFilter);
+                var codeRecords = await GetRandomProductsCodes(dataFilter);
 
 
-                var count = userRecords?.Count > 0 ? (int)userRecords[0].TotalRecords.GetValueOrDefault() : 0;
-                if (userRecords == null || count == 0)
+                var count = codeRecords?.Count > 0 ? (int)codeRecords[0].TotalRecords.GetValueOrDefault() : 0;
+                if (codeRecords == null || count == 0)
                 {
                     return Json(new
                     {
@@ -345,7 +345,7 @@ namespace VeldaLix.Controllers
                     draw = tableLoad.Draw,
                     recordsFiltered = count,
                     recordsTotal = count,
-                    data = userRecords
+                    data = codeRecords
                 });
             }
             catch (Exception ex)
