@@ -433,7 +433,7 @@ namespace VeldaLix.Controllers
 
         private async Task<List<GetProductCodes>> GetRandomProductsCodes(DataFilterOptions f)
         {
-            var results = await _db.GetProductCodeResults
+            return await _db.GetProductCodeResults
         .FromSqlRaw("EXECUTE usp_ProductsCodeRecords @SortColumn, @SortColumnDirection, @SearchValue, @PageSize, @Start, @Skip, @StartDate, @EndDate, @UserId",
             new SqlParameter("@SortColumn", f.SortColumn ?? ""),
             new SqlParameter("@SortColumnDirection", f.SortColumnDirection ?? ""),
@@ -445,7 +445,6 @@ namespace VeldaLix.Controllers
             new SqlParameter("@EndDate", f.EndDate ?? ""),
             new SqlParameter("@UserId", f.UserID ?? ""))
         .ToListAsync();
-            return results;
         }
 
         private static string CreateRandomCode(int length)
